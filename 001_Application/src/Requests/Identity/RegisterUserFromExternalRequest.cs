@@ -1,0 +1,15 @@
+using Application.Enums;
+
+namespace Application.Requests.Identity
+{
+    /// <summary>
+    /// Registration through an external login provider, carrying that provider's token.
+    /// </summary>
+    public class RegisterUserFromExternalRequest
+    {
+        public CreateUserRequest User { get; set; }
+        public string Token { get; set; }
+        public ExternalLoginProviderType ProviderType { get; set; }
+    }
+
+}

@@ -1,0 +1,13 @@
+namespace Application.Requests.Notification
+{
+    /// <summary>
+    /// Internal and has no members yet.
+    /// </summary>
+    class WebPushRequest
+    {
+        public WebPushRequest()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using Infrastructure.Workers.BackgroundWorkers;
+using Microsoft.AspNetCore.Mvc;
+using Shared.Wrapper;
+using System;
+using System.Threading.Tasks;
+
+namespace WebAPI.Controllers.TestConnection
+{
+    [Route("api/[controller]")]
+    [ApiController]
+    public class TestConnection : ControllerBase
+    {
+        [HttpGet]
+        public async Task<IResult<bool>> Test()
+        {
+            var response = await Result<bool>.SuccessAsync(true);
+            return response;
+        }
+
+        [HttpGet("{APCode}")]
+        public async Task<IResult<bool>> TestAPConnection(string APCode)
+        {
+            if (ConnectionStatusWorker.APConnections.ContainsKey(APCode))
+            {
+                ConnectionStatusWorker.APConnections[APCode] = DateTime.Now;
+            }
+            else
+            {
+                ConnectionStatusWorker.APConnections.Add(APCode, DateTime.Now);
+            }
+
+            var response = await Result<bool>.SuccessAsync(true);
+            return response;
+        }
+    }
+}

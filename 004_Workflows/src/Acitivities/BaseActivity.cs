@@ -1,0 +1,14 @@
+using Elsa.ActivityResults;
+using Elsa.Services;
+using Elsa.Services.Models;
+using Workflows.Extensions;
+
+namespace Workflows.Acitivities
+{
+    /// <summary>
+    /// Shared base for the workflow activities; it adds nothing beyond Elsa's Activity.
+    /// </summary>
+    public class BaseActivity : Activity
+    {
+    }
+}
