@@ -1,7 +1,6 @@
 using Elsa.ActivityResults;
 using Elsa.Services;
 using Elsa.Services.Models;
-using Workflows.Extensions;
 
 namespace Workflows.Acitivities
 {

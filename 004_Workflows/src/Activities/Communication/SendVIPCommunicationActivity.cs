@@ -1,4 +1,3 @@
-using Application.Exceptions;
 using Application.Interfaces.Repositories;
 using Application.Interfaces.Services.Identity;
 using Application.Interfaces.Services.SMS;

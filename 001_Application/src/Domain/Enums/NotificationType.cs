@@ -1,0 +1,10 @@
+namespace Domain.Enums
+{
+    public enum NotificationType
+    {
+        General,
+        SMS,
+        Email,
+        Push
+    }
+}

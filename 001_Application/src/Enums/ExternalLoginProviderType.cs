@@ -1,0 +1,8 @@
+namespace Application.Enums
+{
+    public enum ExternalLoginProviderType
+    {
+        Google,
+        Microsoft
+    }
+}

@@ -1,0 +1,6 @@
+namespace Application.Interfaces.Common
+{
+    public interface IService
+    {
+    }
+}
