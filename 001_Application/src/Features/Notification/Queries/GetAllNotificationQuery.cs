@@ -82,7 +82,7 @@ namespace Application.Features.Notification.Queries
                     {
                         // The leading 0 keeps the list valid syntax and also always includes type
                         // 0. For types 2 and 5 this builds "IN (0,2,5)".
-                        string extra = "and n.NotificationType IN (0";
+                        string extra = " and n.NotificationType IN (0";
                         foreach (NotificationType item in request.NotificationTypes)
                         {
                             // Enum values are written into the SQL as integers; they are not
