@@ -77,7 +77,7 @@ services.AddElsa(options => options
     .AddActivitiesFrom(typeof(BaseActivity).Assembly)
     .AddTypeDefinitionProvider<CustomTypeDefinitionProvider>()
     .WorkflowsPath = configuration["Elsa:WorkflowsPath"]);
-services.AddControllers();
+services.AddControllers().AddNewtonsoftJson();
 
 var app = builder.Build();
 

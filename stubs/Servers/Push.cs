@@ -64,7 +64,8 @@ namespace StubServers
                 var exp = (long)claims["exp"];
                 var aud = claims["aud"]?.ToString().TrimEnd('/');
                 var origin = request.Scheme + "://" + request.Host;
-                if (!string.Equals(aud, origin, StringComparison.OrdinalIgnoreCase) || exp <= now || exp > now + 86400
+                // Clients may leave the port out of the audience, as browsers' push services run on the default port.
+                if (!(string.Equals(aud, origin, StringComparison.OrdinalIgnoreCase) || string.Equals(aud, request.Scheme + "://" + request.Host.Host, StringComparison.OrdinalIgnoreCase)) || exp <= now || exp > now + 86400
                     || string.IsNullOrWhiteSpace(claims["sub"]?.ToString()))
                     return 403;
                 return 0;

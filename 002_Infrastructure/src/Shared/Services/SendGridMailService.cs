@@ -41,7 +41,7 @@ namespace Infrastructure.Shared.Services
 
             if (File.Exists(file))
             {
-                var client = new SendGridClient(_configuration["SendGridKey"]);
+                var client = new SendGridClient(_configuration["SendGridKey"], _configuration["SendGridHost"]);
 
                 string myString = File.ReadAllText(file);
 
@@ -93,7 +93,7 @@ namespace Infrastructure.Shared.Services
 
             if (File.Exists(file))
             {
-                var client = new SendGridClient(_configuration["SendGridKey"]);
+                var client = new SendGridClient(_configuration["SendGridKey"], _configuration["SendGridHost"]);
 
                 string myString = File.ReadAllText(file);
 
@@ -130,7 +130,7 @@ namespace Infrastructure.Shared.Services
         {
             try
             {
-                var client = new SendGridClient(_configuration["SendGridKey"]);
+                var client = new SendGridClient(_configuration["SendGridKey"], _configuration["SendGridHost"]);
 
                 // Create the email object first, then add the properties.
                 var msg = new SendGridMessage();
@@ -220,7 +220,7 @@ namespace Infrastructure.Shared.Services
         {
             try
             {
-                var client = new SendGridClient(_configuration["SendGridKey"]);
+                var client = new SendGridClient(_configuration["SendGridKey"], _configuration["SendGridHost"]);
 
                 // Create the email object first, then add the properties.
                 var msg = new SendGridMessage();

@@ -75,8 +75,8 @@ namespace Infrastructure.Shared.Services
                 return;
             }
 
-            string publicKey = "<VAPID_PUBLIC_KEY>";
-            string privateKey = "<VAPID_PRIVATE_KEY>";
+            string publicKey = _configuration.GetSection("PushNotifications:PublicKey").Value;
+            string privateKey = _configuration.GetSection("PushNotifications:PrivateKey").Value;
 
             var pushSubscription = new PushSubscription(subscription.Url, subscription.P256dh, subscription.Auth);
             var vapidDetails = new VapidDetails("mailto:<admin@push.example>", publicKey, privateKey);
