@@ -6,6 +6,7 @@ using Application.Responses.Identity;
 using Infrastructure.Helpers;
 using Infrastructure.Models.Identity;
 using Microsoft.AspNetCore.Identity;
+using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.IdentityModel.Tokens;
@@ -43,6 +44,18 @@ namespace Infrastructure.Services.Identity
                 EmailConfirmed = x.EmailConfirmed
             }).ToListAsync();
             return await Result<List<UserResponse>>.SuccessAsync(users);
+        }
+
+        /// <summary>
+        /// Confirms the address with the Base64Url-encoded token of the confirmation mail's link.
+        /// </summary>
+        public async Task<Result<string>> ConfirmEmailAsync(string userId, string code)
+        {
+            var user = userId == null ? null : await _userManager.FindByIdAsync(userId);
+            if (user == null || string.IsNullOrEmpty(code)) return await Result<string>.FailAsync("An error occurred while confirming the E-Mail.");
+            var result = await _userManager.ConfirmEmailAsync(user, Encoding.UTF8.GetString(WebEncoders.Base64UrlDecode(code)));
+            if (!result.Succeeded) return await Result<string>.FailAsync("An error occurred while confirming the E-Mail.");
+            return await Result<string>.SuccessAsync(user.Id, $"Account Confirmed for {user.Email}.");
         }
     }
 

@@ -9,6 +9,7 @@ namespace Application.Interfaces.Services.Identity
     public interface IUserService
     {
         Task<Result<List<UserResponse>>> GetAllAsync();
+        Task<Result<string>> ConfirmEmailAsync(string userId, string code);
     }
 
     public interface IRoleService
