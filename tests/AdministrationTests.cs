@@ -1,7 +1,7 @@
 using System.Net.Http.Json;
 using System.Text;
-using System.Text.Json;
 using Xunit;
+using static Tests.ProgramFixture;
 
 namespace Tests
 {
@@ -13,20 +13,6 @@ namespace Tests
         public AdministrationTests(ProgramFixture program)
         {
             _program = program;
-        }
-
-        private static async Task<JsonElement> Data(Task<HttpResponseMessage> request)
-        {
-            var json = await ProgramFixture.Json(await request);
-            Assert.True(json.GetProperty("succeeded").GetBoolean(), json.ToString());
-            return json.GetProperty("data");
-        }
-
-        private static async Task<string> Failure(Task<HttpResponseMessage> request)
-        {
-            var json = await ProgramFixture.Json(await request);
-            Assert.False(json.GetProperty("succeeded").GetBoolean());
-            return json.GetProperty("messages")[0].GetString();
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using Infrastructure.Models.Identity;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
+using static Tests.ProgramFixture;
 
 namespace Tests
 {
@@ -19,18 +20,10 @@ namespace Tests
             _program = program;
         }
 
-        private static async Task<JsonElement> Data(HttpResponseMessage response)
-        {
-            var json = await ProgramFixture.Json(response);
-            Assert.True(json.GetProperty("succeeded").GetBoolean(), json.ToString());
-            return json.TryGetProperty("data", out var data) ? data : json;
-        }
-
         [Fact]
         public async Task SignIn_refuses_a_wrong_password_and_gives_the_administrator_a_token()
         {
-            var refused = await ProgramFixture.Json(await _program.CreateClient().PostAsJsonAsync("api/identity/token", new { email = "admin@backend.example", password = "Wrong123!" }));
-            Assert.False(refused.GetProperty("succeeded").GetBoolean());
+            Assert.Equal("Invalid Credentials.", await Failure(_program.CreateClient().PostAsJsonAsync("api/identity/token", new { email = "admin@backend.example", password = "Wrong123!" })));
 
             var admin = await _program.SignIn();
             Assert.NotNull(admin.DefaultRequestHeaders.Authorization.Parameter);
@@ -42,17 +35,17 @@ namespace Tests
             Assert.Equal(HttpStatusCode.Unauthorized, (await _program.CreateClient().GetAsync("api/identity/role")).StatusCode);
             var admin = await _program.SignIn();
 
-            var id = (await Data(await admin.PostAsJsonAsync("api/identity/role", new { name = "Gatekeepers" }))).GetString();
-            Assert.Contains((await Data(await admin.GetAsync("api/identity/role"))).EnumerateArray(), x => x.GetProperty("id").GetString() == id);
-            Assert.Equal("Gatekeepers", (await Data(await admin.GetAsync("api/identity/role/" + id))).GetProperty("name").GetString());
+            var id = (await Data(admin.PostAsJsonAsync("api/identity/role", new { name = "Gatekeepers" }))).GetString();
+            Assert.Contains((await Data(admin.GetAsync("api/identity/role"))).EnumerateArray(), x => x.GetProperty("id").GetString() == id);
+            Assert.Equal("Gatekeepers", (await Data(admin.GetAsync("api/identity/role/" + id))).GetProperty("name").GetString());
 
             var chosen = new[] { "Permissions.AccessPoints.View", "Permissions.AccessPoints.Export" };
-            await Data(await admin.PutAsJsonAsync("api/identity/role/permissions/update", new { roleId = id, roleClaims = chosen.Select(x => new { type = "Permission", value = x, selected = true }) }));
-            var claims = (await Data(await admin.GetAsync("api/identity/role/permissions/" + id))).GetProperty("roleClaims").EnumerateArray();
+            await Data(admin.PutAsJsonAsync("api/identity/role/permissions/update", new { roleId = id, roleClaims = chosen.Select(x => new { type = "Permission", value = x, selected = true }) }));
+            var claims = (await Data(admin.GetAsync("api/identity/role/permissions/" + id))).GetProperty("roleClaims").EnumerateArray();
             Assert.Equal(chosen.OrderBy(x => x), claims.Where(x => x.GetProperty("selected").GetBoolean()).Select(x => x.GetProperty("value").GetString()).OrderBy(x => x));
 
-            await Data(await admin.DeleteAsync("api/identity/role/" + id));
-            Assert.False((await ProgramFixture.Json(await admin.GetAsync("api/identity/role/" + id))).GetProperty("succeeded").GetBoolean());
+            await Data(admin.DeleteAsync("api/identity/role/" + id));
+            Assert.Equal("Role Not Found!", await Failure(admin.GetAsync("api/identity/role/" + id)));
         }
 
         [Fact]
@@ -61,16 +54,13 @@ namespace Tests
             var user = await NewUser("account-user@backend.example");
             var client = await _program.SignIn("account-user@backend.example", "Start123!");
 
-            await Data(await client.PutAsJsonAsync("api/identity/account/UpdateProfile", new { firstName = "Ann", lastName = "Other", phoneNumber = "0821110000", profilePictureDataUrl = "data:image/png;base64,AA==" }));
-            Assert.Equal("data:image/png;base64,AA==", (await Data(await client.GetAsync("api/identity/account/profile-picture/" + user))).GetString());
+            await Data(client.PutAsJsonAsync("api/identity/account/UpdateProfile", new { firstName = "Ann", lastName = "Other", phoneNumber = "0821110000", profilePictureDataUrl = "data:image/png;base64,AA==" }));
+            Assert.Equal("data:image/png;base64,AA==", (await Data(client.GetAsync("api/identity/account/profile-picture/" + user))).GetString());
 
-            var wrong = await ProgramFixture.Json(await client.PutAsJsonAsync("api/identity/account/ChangePassword", new { password = "Nope123!", newPassword = "Next123!", confirmNewPassword = "Next123!" }));
-            Assert.False(wrong.GetProperty("succeeded").GetBoolean());
-            Assert.Contains("Incorrect password", wrong.GetProperty("messages")[0].GetString());
+            Assert.Contains("Incorrect password", await Failure(client.PutAsJsonAsync("api/identity/account/ChangePassword", new { password = "Nope123!", newPassword = "Next123!", confirmNewPassword = "Next123!" })));
 
-            await Data(await client.PutAsJsonAsync("api/identity/account/ChangePassword", new { password = "Start123!", newPassword = "Next123!", confirmNewPassword = "Next123!" }));
-            var old = await ProgramFixture.Json(await _program.CreateClient().PostAsJsonAsync("api/identity/token", new { email = "account-user@backend.example", password = "Start123!" }));
-            Assert.False(old.GetProperty("succeeded").GetBoolean());
+            await Data(client.PutAsJsonAsync("api/identity/account/ChangePassword", new { password = "Start123!", newPassword = "Next123!", confirmNewPassword = "Next123!" }));
+            Assert.Equal("Invalid Credentials.", await Failure(_program.CreateClient().PostAsJsonAsync("api/identity/token", new { email = "account-user@backend.example", password = "Start123!" })));
             await _program.SignIn("account-user@backend.example", "Next123!");
         }
 
@@ -78,20 +68,20 @@ namespace Tests
         public async Task CurrentUser_lists_permissions_and_validates_the_token()
         {
             var admin = await _program.SignIn();
-            var permissions = (await Data(await admin.GetAsync("api/v1/CurrentUser/GetPermissions"))).EnumerateArray().Select(x => x.GetProperty("value").GetString()).ToList();
+            var permissions = (await Data(admin.GetAsync("api/v1/CurrentUser/GetPermissions"))).EnumerateArray().Select(x => x.GetProperty("value").GetString()).ToList();
             Assert.Contains("Permissions.RoleClaims.Edit", permissions);
 
-            Assert.True((await ProgramFixture.Json(await admin.GetAsync("api/v1/CurrentUser/ValidateToken"))).GetProperty("succeeded").GetBoolean());
-            Assert.False((await ProgramFixture.Json(await _program.CreateClient().GetAsync("api/v1/CurrentUser/ValidateToken"))).GetProperty("succeeded").GetBoolean());
+            await Data(admin.GetAsync("api/v1/CurrentUser/ValidateToken"));
+            Assert.Equal("Token Invalid", await Failure(_program.CreateClient().GetAsync("api/v1/CurrentUser/ValidateToken")));
             var forged = _program.CreateClient();
             forged.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", admin.DefaultRequestHeaders.Authorization.Parameter + "x");
-            Assert.False((await ProgramFixture.Json(await forged.GetAsync("api/v1/CurrentUser/ValidateToken"))).GetProperty("succeeded").GetBoolean());
+            Assert.Equal("Token Invalid", await Failure(forged.GetAsync("api/v1/CurrentUser/ValidateToken")));
         }
 
         [Fact]
         public async Task Permission_lists_every_permission_and_a_missing_one_is_forbidden()
         {
-            var all = (await Data(await _program.CreateClient().GetAsync("api/v1/Permission"))).EnumerateArray().Select(x => x.GetProperty("value").GetString()).ToList();
+            var all = (await Data(_program.CreateClient().GetAsync("api/v1/Permission"))).EnumerateArray().Select(x => x.GetProperty("value").GetString()).ToList();
             Assert.Equal(8, all.Count);
             Assert.Contains("Permissions.AccessPoints.Delete", all);
 

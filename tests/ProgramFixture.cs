@@ -75,6 +75,26 @@ namespace Tests
         }
 
         /// <summary>
+        /// The data of a succeeded result (the whole result when it carries none).
+        /// </summary>
+        public static async Task<JsonElement> Data(Task<HttpResponseMessage> request)
+        {
+            var json = await Json(await request);
+            Assert.True(json.GetProperty("succeeded").GetBoolean(), json.ToString());
+            return json.TryGetProperty("data", out var data) ? data : json;
+        }
+
+        /// <summary>
+        /// The first message of a failed result.
+        /// </summary>
+        public static async Task<string> Failure(Task<HttpResponseMessage> request)
+        {
+            var json = await Json(await request);
+            Assert.False(json.GetProperty("succeeded").GetBoolean(), json.ToString());
+            return json.GetProperty("messages")[0].GetString();
+        }
+
+        /// <summary>
         /// What a stand-in server received, waiting up to ten seconds for an entry that matches.
         /// </summary>
         public async Task<List<JsonElement>> Received(string service, Func<JsonElement, bool> match)

@@ -4,6 +4,7 @@ using Infrastructure.Models.Identity;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
+using static Tests.ProgramFixture;
 
 namespace Tests
 {
@@ -54,14 +55,13 @@ namespace Tests
         {
             Assert.Equal("Finished", await Run("RegisterUser", NewUser("reg-two@backend.example", false)));
             Assert.False((await Find("reg-two@backend.example")).EmailConfirmed);
-            var signIn = await ProgramFixture.Json(await _program.CreateClient().PostAsJsonAsync("api/identity/token", new { email = "reg-two@backend.example", password = "Start123!" }));
-            Assert.False(signIn.GetProperty("succeeded").GetBoolean());
+            Assert.Equal("E-Mail not confirmed.", await Failure(_program.CreateClient().PostAsJsonAsync("api/identity/token", new { email = "reg-two@backend.example", password = "Start123!" })));
 
             var html = await MailFor("reg-two@backend.example");
             var start = html.IndexOf("api/identity/user/confirm-email/");
             var link = html[start..html.IndexOf('"', start)];
-            Assert.False((await ProgramFixture.Json(await _program.CreateClient().GetAsync(link[..(link.IndexOf("code=") + 5)] + "AAAA"))).GetProperty("succeeded").GetBoolean());
-            Assert.True((await ProgramFixture.Json(await _program.CreateClient().GetAsync(link))).GetProperty("succeeded").GetBoolean());
+            await Failure(_program.CreateClient().GetAsync(link[..(link.IndexOf("code=") + 5)] + "AAAA"));
+            await Data(_program.CreateClient().GetAsync(link));
             Assert.True((await Find("reg-two@backend.example")).EmailConfirmed);
             await _program.SignIn("reg-two@backend.example", "Start123!");
         }

@@ -36,7 +36,6 @@ namespace Application.Requests.Identity
 
     public class RoleClaimRequest
     {
-        public string Type { get; set; }
         public string Value { get; set; }
         public bool Selected { get; set; }
     }

@@ -17,13 +17,9 @@ namespace Application.Responses.Identity
     public class UserResponse
     {
         public string Id { get; set; }
-        public string UserName { get; set; }
         public string FirstName { get; set; }
         public string LastName { get; set; }
-        public string Email { get; set; }
         public string PhoneNumber { get; set; }
-        public bool IsActive { get; set; }
-        public bool EmailConfirmed { get; set; }
     }
 
     public class UserRoleModel

@@ -35,13 +35,9 @@ namespace Infrastructure.Services.Identity
             var users = await _userManager.Users.Select(x => new UserResponse
             {
                 Id = x.Id,
-                UserName = x.UserName,
                 FirstName = x.FirstName,
                 LastName = x.LastName,
-                Email = x.Email,
-                PhoneNumber = x.PhoneNumber,
-                IsActive = x.IsActive,
-                EmailConfirmed = x.EmailConfirmed
+                PhoneNumber = x.PhoneNumber
             }).ToListAsync();
             return await Result<List<UserResponse>>.SuccessAsync(users);
         }
