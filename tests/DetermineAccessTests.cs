@@ -1,8 +1,5 @@
 using System.Net.Http.Json;
 using System.Text.Json;
-using Infrastructure.Models.Identity;
-using Microsoft.AspNetCore.Identity;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Tests
@@ -29,20 +26,12 @@ namespace Tests
         private async Task SetUpSite()
         {
             var admin = await _program.SignIn();
-            var host = await NewUser("gate-host@backend.example", "Harriet", "Host", "0820000100");
-            var guard = await NewUser("gate-guard@backend.example", "Gary", "Guard", "0820000200");
+            var host = await _program.NewUser("gate-host@backend.example", "Harriet", "Host", "0820000100");
+            var guard = await _program.NewUser("gate-guard@backend.example", "Gary", "Guard", "0820000200");
             var group = (await ProgramFixture.Json(await admin.PostAsJsonAsync("api/v1/HostGroup", new { name = "Gate hosts", owners = new[] { new { userId = host } } }))).GetProperty("data").GetInt32();
             await ProgramFixture.Json(await admin.PutAsync($"api/v1/HostGroup/UploadCustomers?hostGroupId={group}", new MultipartFormDataContent { { new StringContent("A3003"), "file", "vip.txt" } }));
             await ProgramFixture.Json(await admin.PostAsJsonAsync("api/v1/AccessPoint", new { name = "Gate One", code = "GATE1", notifyHosts = true, groupAccess = new[] { new { hostGroupId = group } } }));
             await ProgramFixture.Json(await admin.PostAsJsonAsync("api/v1/NotificationUsers", new { userId = guard }));
-        }
-
-        private async Task<string> NewUser(string email, string firstName, string lastName, string phone)
-        {
-            using var scope = _program.Scope();
-            var user = new ApplicationUser { UserName = email, Email = email, FirstName = firstName, LastName = lastName, PhoneNumber = phone, IsActive = true, EmailConfirmed = true };
-            await scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>().CreateAsync(user);
-            return user.Id;
         }
 
         private async Task<bool> Swipe(string card, string accessPoint = "GATE1") =>

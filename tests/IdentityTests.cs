@@ -2,9 +2,6 @@ using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
-using Infrastructure.Models.Identity;
-using Microsoft.AspNetCore.Identity;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using static Tests.ProgramFixture;
 
@@ -51,7 +48,7 @@ namespace Tests
         [Fact]
         public async Task Account_updates_the_profile_and_changes_the_password()
         {
-            var user = await NewUser("account-user@backend.example");
+            var user = await _program.NewUser("account-user@backend.example");
             var client = await _program.SignIn("account-user@backend.example", "Start123!");
 
             await Data(client.PutAsJsonAsync("api/identity/account/UpdateProfile", new { firstName = "Ann", lastName = "Other", phoneNumber = "0821110000", profilePictureDataUrl = "data:image/png;base64,AA==" }));
@@ -85,18 +82,9 @@ namespace Tests
             Assert.Equal(8, all.Count);
             Assert.Contains("Permissions.AccessPoints.Delete", all);
 
-            await NewUser("no-permissions@backend.example");
+            await _program.NewUser("no-permissions@backend.example");
             var client = await _program.SignIn("no-permissions@backend.example", "Start123!");
             Assert.Equal(HttpStatusCode.Forbidden, (await client.GetAsync("api/identity/role")).StatusCode);
-        }
-
-        private async Task<string> NewUser(string email)
-        {
-            using var scope = _program.Scope();
-            var users = scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>();
-            var user = new ApplicationUser { UserName = email, Email = email, IsActive = true, EmailConfirmed = true };
-            Assert.True((await users.CreateAsync(user, "Start123!")).Succeeded);
-            return user.Id;
         }
     }
 }

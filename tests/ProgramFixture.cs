@@ -2,9 +2,11 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Security.Claims;
 using System.Text.Json;
+using Infrastructure.Models.Identity;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -66,6 +68,17 @@ namespace Tests
                 User = new ClaimsPrincipal(new ClaimsIdentity(userId == null ? new Claim[0] : new[] { new Claim(ClaimTypes.NameIdentifier, userId) }, userId == null ? null : "Test"))
             };
             return scope;
+        }
+
+        /// <summary>
+        /// An active, confirmed user with the password Start123!, made through the program's user manager.
+        /// </summary>
+        public async Task<string> NewUser(string email, string firstName = null, string lastName = null, string phone = null)
+        {
+            using var scope = Scope();
+            var user = new ApplicationUser { UserName = email, Email = email, FirstName = firstName, LastName = lastName, PhoneNumber = phone, IsActive = true, EmailConfirmed = true };
+            Assert.True((await scope.ServiceProvider.GetRequiredService<UserManager<ApplicationUser>>().CreateAsync(user, "Start123!")).Succeeded);
+            return user.Id;
         }
 
         public static async Task<JsonElement> Json(HttpResponseMessage response)
