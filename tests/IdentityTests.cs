@@ -30,6 +30,7 @@ namespace Tests
         public async Task Roles_are_saved_listed_given_permissions_and_deleted()
         {
             Assert.Equal(HttpStatusCode.Unauthorized, (await _program.CreateClient().GetAsync("api/identity/role")).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await _program.CreateClient().PostAsJsonAsync("api/identity/role", new { name = "Intruders" })).StatusCode);
             var admin = await _program.SignIn();
 
             var id = (await Data(admin.PostAsJsonAsync("api/identity/role", new { name = "Gatekeepers" }))).GetString();
@@ -79,7 +80,7 @@ namespace Tests
         public async Task Permission_lists_every_permission_and_a_missing_one_is_forbidden()
         {
             var all = (await Data(_program.CreateClient().GetAsync("api/v1/Permission"))).EnumerateArray().Select(x => x.GetProperty("value").GetString()).ToList();
-            Assert.Equal(8, all.Count);
+            Assert.Equal(9, all.Count);
             Assert.Contains("Permissions.AccessPoints.Delete", all);
 
             await _program.NewUser("no-permissions@backend.example");

@@ -35,6 +35,7 @@ namespace WebAPI.Controllers
         }
 
         [HttpPost]
+        [Authorize(Policy = "Permissions.Roles.Create")]
         public async Task<IActionResult> Post(RoleRequest request)
         {
             var result = await _roleService.SaveAsync(request);

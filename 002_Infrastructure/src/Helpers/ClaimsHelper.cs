@@ -9,6 +9,7 @@ namespace Infrastructure.Helpers
         public static class Roles
         {
             public const string View = "Permissions.Roles.View";
+            public const string Create = "Permissions.Roles.Create";
             public const string Delete = "Permissions.Roles.Delete";
         }
 

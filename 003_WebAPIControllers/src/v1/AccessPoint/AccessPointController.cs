@@ -14,6 +14,7 @@ using Infrastructure.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging;
 using System;
 using System.Data;
 using System.Data.SqlClient;
@@ -29,14 +30,16 @@ namespace WebAPI.Controllers.v1.AccessPoint
         private readonly IWorkflowRunner _workflowRunner;
         private readonly IWorkflowFactory _workflowFactory;
         private readonly IConfiguration _configuration;
+        private readonly ILogger<AccessPointController> _logger;
 
-        public AccessPointController(IWorkflowProvider workflowProvider, IWorkflowInstanceStore workflowInstanceStore, IWorkflowRunner workflowRunner, IWorkflowFactory workflowFactory, IConfiguration configuration)
+        public AccessPointController(IWorkflowProvider workflowProvider, IWorkflowInstanceStore workflowInstanceStore, IWorkflowRunner workflowRunner, IWorkflowFactory workflowFactory, IConfiguration configuration, ILogger<AccessPointController> logger)
         {
             _workflowProvider = workflowProvider;
             _workflowInstanceStore = workflowInstanceStore;
             _workflowRunner = workflowRunner;
             _workflowFactory = workflowFactory;
             _configuration = configuration;
+            _logger = logger;
         }
 
         [Authorize(Policy = "Permissions.AccessPoints.View")]
@@ -126,6 +129,7 @@ namespace WebAPI.Controllers.v1.AccessPoint
             }
             catch (Exception ex)
             {
+                _logger.LogError(ex, "Failed to determine access");
                 return Ok(false);
             }
         }
