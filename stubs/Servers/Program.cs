@@ -1,5 +1,6 @@
 // Stand-in for the outside servers (Incenti5, Clickatell, BoomSMS, CIO, SendGrid, a browser push service): records every request and answers from players.json.
 using System.Collections.Concurrent;
+using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -107,7 +108,9 @@ namespace StubServers
             app.MapPost("/cio/{**path}", (HttpContext ctx) =>
             {
                 var auth = ctx.Request.Headers.Authorization.ToString();
-                var pair = auth.StartsWith("Basic ") ? auth[6..] : "";
+                var pair = "";
+                try { pair = Encoding.UTF8.GetString(Convert.FromBase64String(auth.StartsWith("Basic ") ? auth[6..] : "")); }
+                catch (FormatException) { }
                 var colon = pair.IndexOf(':');
                 if (colon <= 0 || colon == pair.Length - 1)
                     return Results.Unauthorized();

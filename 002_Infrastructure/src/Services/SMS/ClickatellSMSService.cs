@@ -58,7 +58,7 @@ namespace Infrastructure.Services.SMS
             }
             catch (Exception ex)
             {
-                _logger.LogError("Failed to send get account balance", ex);
+                _logger.LogError(ex, "Failed to send get account balance");
                 return null;
             }
         }
@@ -129,7 +129,7 @@ namespace Infrastructure.Services.SMS
             }
             catch (Exception ex)
             {
-                _logger.LogError("Failed to send message", ex);
+                _logger.LogError(ex, "Failed to send message");
                 return null;
             }
         }
@@ -216,7 +216,7 @@ namespace Infrastructure.Services.SMS
             }
             catch (Exception ex)
             {
-                _logger.LogError("Failed to send message to multiple recipients", ex);
+                _logger.LogError(ex, "Failed to send message to multiple recipients");
                 return null;
             }
         }

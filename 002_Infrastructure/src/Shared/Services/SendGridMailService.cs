@@ -149,9 +149,7 @@ namespace Infrastructure.Shared.Services
             }
             catch (Exception ex)
             {
-                // Passing the exception as the second argument makes it a message-format argument,
-                // not the logged exception.
-                _logger.LogError(ex.Message, ex);
+                _logger.LogError(ex, ex.Message);
             }
         }
 
@@ -241,7 +239,7 @@ namespace Infrastructure.Shared.Services
             }
             catch (Exception ex)
             {
-                _logger.LogError(ex.Message, ex);
+                _logger.LogError(ex, ex.Message);
             }
         }
 

@@ -68,8 +68,7 @@ namespace Infrastructure.Shared.Services.SMS
                         response.EnsureSuccessStatusCode();
                         var response_string = await response.Content.ReadAsStringAsync();
 
-                        // The response body is read but never added to sms_responses, so a
-                        // successful call returns an empty list.
+                        sms_responses.AddRange(JsonConvert.DeserializeObject<List<ResponseMessages>>(response_string));
                         Log.Information("SMS Sent Successfully");
                     }
                 }
@@ -81,7 +80,7 @@ namespace Infrastructure.Shared.Services.SMS
 
                 Log.Error("Failed to send SMS notification: " + ex.Message, ex);
 
-                _logger.LogError("Failed to send message to multiple recipients", ex);
+                _logger.LogError(ex, "Failed to send message to multiple recipients");
                 return null;
             }
         }
@@ -132,7 +131,7 @@ namespace Infrastructure.Shared.Services.SMS
             catch (Exception ex)
             {
 
-                _logger.LogError("Failed to send message to multiple recipients", ex);
+                _logger.LogError(ex, "Failed to send message to multiple recipients");
                 return null;
             }
         }
@@ -157,9 +156,8 @@ namespace Infrastructure.Shared.Services.SMS
 
                     client.DefaultRequestHeaders.Accept.Clear();
 
-                    // The credentials go into the header as plain "username:password" text after
-                    // "Basic ", without Base64 encoding.
-                    client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", "Basic " + username + ":" + password);
+                    // Basic authentication: "username:password" in Base64 after "Basic ".
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password)));
 
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/x-www-form-urlencoded"));
 
@@ -182,7 +180,7 @@ namespace Infrastructure.Shared.Services.SMS
             catch (Exception ex)
             {
 
-                _logger.LogError("Failed to send message to multiple recipients", ex);
+                _logger.LogError(ex, "Failed to send message to multiple recipients");
                 return null;
             }
         }
@@ -205,7 +203,7 @@ namespace Infrastructure.Shared.Services.SMS
 
                     client.DefaultRequestHeaders.Accept.Clear();
 
-                    client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", "Basic " + username + ":" + password);
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password)));
 
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/x-www-form-urlencoded"));
 
@@ -228,7 +226,7 @@ namespace Infrastructure.Shared.Services.SMS
             catch (Exception ex)
             {
 
-                _logger.LogError("Failed to send message to multiple recipients", ex);
+                _logger.LogError(ex, "Failed to send message to multiple recipients");
                 return null;
             }
         }
