@@ -6,7 +6,8 @@ namespace Tests
 {
     /// <summary>
     /// Access point GATE1 notifies hosts; its host group's owner has a phone number and the VIP
-    /// player's account among its customers; one notification user has a phone number.
+    /// player's account among its customers; one notification user has a phone number. A second
+    /// owner and a second notification user name a user who is gone.
     /// </summary>
     [Collection("Program")]
     public class DetermineAccessTests : IAsyncLifetime
@@ -28,9 +29,10 @@ namespace Tests
             var admin = await _program.SignIn();
             var host = await _program.NewUser("gate-host@backend.example", "Harriet", "Host", "0820000100");
             var guard = await _program.NewUser("gate-guard@backend.example", "Gary", "Guard", "0820000200");
-            var group = (await ProgramFixture.Json(await admin.PostAsJsonAsync("api/v1/HostGroup", new { name = "Gate hosts", owners = new[] { new { userId = host } } }))).GetProperty("data").GetInt32();
+            var group = (await ProgramFixture.Json(await admin.PostAsJsonAsync("api/v1/HostGroup", new { name = "Gate hosts", owners = new[] { new { userId = "left-the-site" }, new { userId = host } } }))).GetProperty("data").GetInt32();
             await ProgramFixture.Json(await admin.PutAsync($"api/v1/HostGroup/UploadCustomers?hostGroupId={group}", new MultipartFormDataContent { { new StringContent("A3003"), "file", "vip.txt" } }));
             await ProgramFixture.Json(await admin.PostAsJsonAsync("api/v1/AccessPoint", new { name = "Gate One", code = "GATE1", notifyHosts = true, groupAccess = new[] { new { hostGroupId = group } } }));
+            await ProgramFixture.Json(await admin.PostAsJsonAsync("api/v1/NotificationUsers", new { userId = "left-the-site" }));
             await ProgramFixture.Json(await admin.PostAsJsonAsync("api/v1/NotificationUsers", new { userId = guard }));
         }
 
@@ -60,6 +62,15 @@ namespace Tests
             var body = JsonDocument.Parse(sms.GetProperty("body").GetString()).RootElement;
             Assert.Equal(("0820000200", "Gary Guard", "Banned player Brian Banner (A2002) swiped at Gate One"), (body.GetProperty("RecipientNumber").GetString(), body.GetProperty("RecipientName").GetString(), body.GetProperty("Content").GetString()));
             Assert.False(Assert.Single(await Report("A2002")).GetProperty("accessGranted").GetBoolean());
+        }
+
+        [Fact]
+        public async Task A_self_banned_card_at_an_access_point_with_no_record_still_alerts()
+        {
+            Assert.False(await Swipe("4004", "NOGATE"));
+
+            var sms = Assert.Single(await _program.Received("boomsms", x => x.GetProperty("body").GetString().Contains("A4004")));
+            Assert.Equal("Banned player Sipho Selfe (A4004) swiped at ", JsonDocument.Parse(sms.GetProperty("body").GetString()).RootElement.GetProperty("Content").GetString());
         }
 
         [Fact]

@@ -47,7 +47,14 @@ namespace Tests
             Assert.True(user.IsActive && user.EmailConfirmed);
             var html = await MailFor("reg-one@backend.example");
             Assert.Contains("Hello Reg User,", html);
-            Assert.Contains($"api/identity/user/confirm-email/?userId={user.Id}&code=", html);
+            Assert.Contains($"http://localhost:5000/api/identity/user/confirm-email/?userId={user.Id}&code=", html);
+        }
+
+        [Fact]
+        public async Task A_registration_the_user_manager_refuses_ends_without_a_user()
+        {
+            Assert.Equal("Finished", await Run("RegisterUser", new { email = "reg-weak@backend.example", userName = "reg-weak@backend.example", password = "weak" }));
+            Assert.Null(await Find("reg-weak@backend.example"));
         }
 
         [Fact]

@@ -49,7 +49,8 @@ namespace Workflows.Activities.Authorization
                     EmailConfirmed = request.AutoConfirmEmail
                 };
 
-                 await _userManager.CreateAsync(user, request.Password);
+                var created = await _userManager.CreateAsync(user, request.Password);
+                if (!created.Succeeded) return Outcome("False");
                 var registeredUser = await _userManager.FindByEmailAsync(request.Email);
                 
                 Output = registeredUser;

@@ -47,9 +47,9 @@ namespace Workflows.Activities.Communication
 
         protected override async ValueTask<IActivityExecutionResult> OnExecuteAsync(ActivityExecutionContext context)
         {
-            // The empty origin is not used; the link base is fixed inside
-            // GetVerificationEmailParameters.
-            var parameters = await GetVerificationEmailParameters(User, "");
+            // The link is made on the hosted address from settings.
+            var parameters = await GetVerificationEmailParameters(User, _configuration["HostedAddressUrl"]);
+            if (parameters == null) return Outcome(OutcomeNames.False);
             var mailRequest = new MailRequest()
             {
                 From = "info@mailer.example",
@@ -65,8 +65,7 @@ namespace Workflows.Activities.Communication
             return Done();
         }
 
-        // Any exception while building the link returns null, so the mail is then queued with null
-        // Parameters.
+        // Any exception while building the link returns null, and then no mail is queued.
         private async Task<MailReplaceParameters> GetVerificationEmailParameters(ApplicationUser user, string origin)
         {
             try
@@ -86,7 +85,7 @@ namespace Workflows.Activities.Communication
                 // decode it the same way.
                 code = WebEncoders.Base64UrlEncode(Encoding.UTF8.GetBytes(code));
                 var route = "api/identity/user/confirm-email/";
-                Uri verificationUri = new("https://localhost:7265/" + route);
+                Uri verificationUri = new(origin + "/" + route);
                 // Gives a link of the form ".../confirm-email/?userId={id}&code={encoded token}".
                 var fullUri = QueryHelpers.AddQueryString(verificationUri.ToString(), "userId", user.Id);
                 parameters.link = QueryHelpers.AddQueryString(fullUri, "code", code);

@@ -63,8 +63,7 @@ namespace Workflows.Activities.Communication
 
 
             var accessPoints = await _unitOfWork.Repository<AccessPoint>().GetAllAsync();
-            // Matched by AccessPointCode from the access log; if none matches, accessPoint is null
-            // when City is filled in.
+            // Matched by AccessPointCode from the access log; if none matches, City is left empty.
             var accessPoint = accessPoints.Where(x => x.Code == AccessLog.AccessPointCode).FirstOrDefault();
 
             var users = await _userService.GetAllAsync();
@@ -85,15 +84,16 @@ namespace Workflows.Activities.Communication
                     PatronName = Account.Player.FirstName,
                     Surname = Account.Player.LastName,
                     AccountNumber = Account.Player.AcctNo,
-                    City = accessPoint.Name
+                    City = accessPoint?.Name
                 };
                 ContentResult = templateResult(data);
 
                 foreach (var item in managers)
                 {
-                    // Matches each notification entry to a user by Id; a user with no match stays
-                    // null.
+                    // Matches each notification entry to a user by Id; an entry with no matching
+                    // user gets no message.
                     var user = users.Data.Where(x => x.Id == item.UserId).FirstOrDefault();
+                    if (user == null) continue;
                     // One Hangfire job per manager, so a failed send retries on its own without
                     // holding up the workflow or the other messages.
                     BackgroundJob.Enqueue(() => _smsHelper.SendSingleMessageToSingleRecipient(new SMS_Request_Template { RecipientName = $"{user.FirstName} {user.LastName}", RecipientNumber = user.PhoneNumber, Content = ContentResult }));

@@ -93,6 +93,7 @@ namespace Workflows.Activities.Communication
                         {
                             var user = allUsers.Data.Where(x => x.Id == owner.UserId)
                                 .FirstOrDefault();
+                            if (user == null) continue;
 
                             BackgroundJob.Enqueue(() => _smsHelper.SendSingleMessageToSingleRecipient(new SMS_Request_Template
                             {
