@@ -19,7 +19,7 @@ namespace Tests
     /// </summary>
     public class ProgramFixture : WebApplicationFactory<Program>, IAsyncLifetime
     {
-        public static readonly string WebApiFolder = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../003_WebAPIControllers"));
+        public static readonly string WebApiFolder = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../WebAPI"));
         private readonly string _database = Path.Combine(Path.GetTempPath(), $"backend-tests-{Guid.NewGuid():N}.db");
         private WebApplication _servers;
 
