@@ -22,7 +22,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Claims;
 using System.Text;
-using Workflows.Acitivities;
+using Workflows.Activities;
 using Workflows.Providers.TypeDefinitionProviders;
 
 var builder = WebApplication.CreateBuilder(args);

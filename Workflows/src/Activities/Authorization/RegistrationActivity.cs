@@ -6,7 +6,7 @@ using Elsa.Services;
 using Elsa.Services.Models;
 using System;
 using System.Threading.Tasks;
-using Workflows.Acitivities;
+using Workflows.Activities;
 using Application.Interfaces.Services;
 using Microsoft.AspNetCore.Identity;
 using Application.Interfaces.Services.Identity;

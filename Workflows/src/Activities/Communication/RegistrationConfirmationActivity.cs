@@ -15,7 +15,7 @@ using System;
 using System.Linq.Expressions;
 using System.Text;
 using System.Threading.Tasks;
-using Workflows.Acitivities;
+using Workflows.Activities;
 
 namespace Workflows.Activities.Communication
 {

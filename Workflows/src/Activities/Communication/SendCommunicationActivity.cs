@@ -16,7 +16,7 @@ using Microsoft.Extensions.Configuration;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Workflows.Acitivities;
+using Workflows.Activities;
 
 namespace Workflows.Activities.Communication
 {

@@ -8,7 +8,7 @@ using Elsa.Services.Models;
 using MediatR;
 using System;
 using System.Threading.Tasks;
-using Workflows.Acitivities;
+using Workflows.Activities;
 
 namespace Workflows.Activities.Provider
 {

@@ -9,7 +9,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
-using Workflows.Acitivities;
+using Workflows.Activities;
 
 namespace Workflows.Activities.Provider
 {

@@ -2,7 +2,7 @@ using Elsa.ActivityResults;
 using Elsa.Attributes;
 using Elsa.Services;
 using Elsa.Services.Models;
-using Workflows.Acitivities;
+using Workflows.Activities;
 
 namespace Workflows.Activities.SalesOrder
 {

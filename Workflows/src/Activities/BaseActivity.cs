@@ -2,7 +2,7 @@ using Elsa.ActivityResults;
 using Elsa.Services;
 using Elsa.Services.Models;
 
-namespace Workflows.Acitivities
+namespace Workflows.Activities
 {
     /// <summary>
     /// Shared base for the workflow activities; it adds nothing beyond Elsa's Activity.
