@@ -3,7 +3,7 @@ using Shared.Wrapper;
 using System;
 using System.Collections.Generic;
 
-namespace Application.Features.AcessLog.Reports
+namespace Application.Features.AccessLogs.Reports
 {
     public class GetAccessLogReportQuery : IRequest<IResult<List<GetAccessLogReportResult>>>
     {

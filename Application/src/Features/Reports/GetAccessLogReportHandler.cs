@@ -1,4 +1,4 @@
-using Application.Features.AcessLog.Reports;
+using Application.Features.AccessLogs.Reports;
 using Application.Interfaces.Repositories;
 using Dapper;
 using MediatR;

@@ -1,4 +1,4 @@
-using Application.Features.AcessLog.Reports;
+using Application.Features.AccessLogs.Reports;
 using Application.Features.Reports;
 using Microsoft.AspNetCore.Mvc;
 using Shared.Wrapper;
