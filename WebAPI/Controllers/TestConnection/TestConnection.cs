@@ -13,8 +13,7 @@ namespace WebAPI.Controllers.TestConnection
         [HttpGet]
         public async Task<IResult<bool>> Test()
         {
-            var response = await Result<bool>.SuccessAsync(true);
-            return response;
+            return await Result<bool>.SuccessAsync(true);
         }
 
         [HttpGet("{APCode}")]
@@ -29,8 +28,7 @@ namespace WebAPI.Controllers.TestConnection
                 ConnectionStatusWorker.APConnections.Add(APCode, DateTime.Now);
             }
 
-            var response = await Result<bool>.SuccessAsync(true);
-            return response;
+            return await Result<bool>.SuccessAsync(true);
         }
     }
 }

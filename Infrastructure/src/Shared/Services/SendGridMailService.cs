@@ -43,12 +43,12 @@ namespace Infrastructure.Shared.Services
             {
                 var client = new SendGridClient(_configuration["SendGridKey"], _configuration["SendGridHost"]);
 
-                string myString = File.ReadAllText(file);
+                string htmlContent = File.ReadAllText(file);
 
                 // Each "{{name}}" token is replaced from request.Parameters. Parameters itself
                 // must not be null. A null value for any single parameter makes its token
                 // disappear from the output.
-                myString = myString.Replace("{{app_name}}", request.Parameters.app_name)
+                htmlContent = htmlContent.Replace("{{app_name}}", request.Parameters.app_name)
                                    .Replace("{{url}}", request.Parameters.url)
                                    .Replace("{{user_full_name}}", request.Parameters.user_full_name)
                                    .Replace("{{about_us_url}}", request.Parameters.about_us_url)
@@ -63,12 +63,12 @@ namespace Infrastructure.Shared.Services
 
 
                 // The plain-text part gets the same filled-in HTML markup as the HTML part.
-                var plainTextContent = myString;
+                var plainTextContent = htmlContent;
 
                 var from = new EmailAddress(request.From, "");
                 var to = new EmailAddress(request.To, "");
 
-                var msg = MailHelper.CreateSingleEmail(from, to, request.Subject, plainTextContent, myString);
+                var msg = MailHelper.CreateSingleEmail(from, to, request.Subject, plainTextContent, htmlContent);
 
 
 
@@ -95,7 +95,7 @@ namespace Infrastructure.Shared.Services
             {
                 var client = new SendGridClient(_configuration["SendGridKey"], _configuration["SendGridHost"]);
 
-                string myString = File.ReadAllText(file);
+                string htmlContent = File.ReadAllText(file);
 
                 var plainTextContent = "";
 
@@ -110,7 +110,7 @@ namespace Infrastructure.Shared.Services
                         tos.Add(new EmailAddress(item, ""));
                     }
                 }
-                var msg = MailHelper.CreateSingleEmailToMultipleRecipients(from, tos, subject, plainTextContent, myString);
+                var msg = MailHelper.CreateSingleEmailToMultipleRecipients(from, tos, subject, plainTextContent, htmlContent);
 
 
 

@@ -78,8 +78,8 @@ namespace WebAPI.Controllers.v1.AccessPoint
         [HttpDelete("{id}")]
         public async Task<IActionResult> Delete(int id)
         {
-            var brand = await _mediator.Send(new DeleteAccessPointCommand { Id = id });
-            return Ok(brand);
+            var result = await _mediator.Send(new DeleteAccessPointCommand { Id = id });
+            return Ok(result);
         }
 
         [Authorize(Policy = "Permissions.AccessPoints.Export")]
@@ -122,9 +122,7 @@ namespace WebAPI.Controllers.v1.AccessPoint
                 workflowInstance.Variables.Set("AccessPointCode", accessPointCode);
 
                 var result = await _workflowRunner.RunWorkflowAsync(workflow, workflowInstance, null, new WorkflowInput(cardNumber));
-                var res = (bool)result.WorkflowInstance.Variables.Get("Success");
-
-                return Ok(res);
+                return Ok((bool)result.WorkflowInstance.Variables.Get("Success"));
 
             }
             catch (Exception ex)

@@ -51,9 +51,7 @@ namespace Workflows.Activities.Authorization
 
                 var created = await _userManager.CreateAsync(user, request.Password);
                 if (!created.Succeeded) return Outcome("False");
-                var registeredUser = await _userManager.FindByEmailAsync(request.Email);
-                
-                Output = registeredUser;
+                Output = await _userManager.FindByEmailAsync(request.Email);
 
 
                 return Outcome("Done");

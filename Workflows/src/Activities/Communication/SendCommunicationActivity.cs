@@ -76,7 +76,7 @@ namespace Workflows.Activities.Communication
             // Both a ban and a self-ban trigger the alert; other players skip straight to Done.
             if (Account.Player.IsBanned || Account.Player.IsSelfBanned)
             {
-                string ContentResult;
+                string content;
 
                 var templateResult = Handlebars.Compile(template);
                 var data = new
@@ -86,7 +86,7 @@ namespace Workflows.Activities.Communication
                     AccountNumber = Account.Player.AcctNo,
                     City = accessPoint?.Name
                 };
-                ContentResult = templateResult(data);
+                content = templateResult(data);
 
                 foreach (var item in managers)
                 {
@@ -96,7 +96,7 @@ namespace Workflows.Activities.Communication
                     if (user == null) continue;
                     // One Hangfire job per manager, so a failed send retries on its own without
                     // holding up the workflow or the other messages.
-                    BackgroundJob.Enqueue(() => _smsHelper.SendSingleMessageToSingleRecipient(new SMS_Request_Template { RecipientName = $"{user.FirstName} {user.LastName}", RecipientNumber = user.PhoneNumber, Content = ContentResult }));
+                    BackgroundJob.Enqueue(() => _smsHelper.SendSingleMessageToSingleRecipient(new SMS_Request_Template { RecipientName = $"{user.FirstName} {user.LastName}", RecipientNumber = user.PhoneNumber, Content = content }));
 
                 }
                 // Marks the visit as unsuccessful after the alerts are queued.

@@ -52,7 +52,7 @@ namespace Workflows.Activities.Communication
             var currentMacro = _configuration["MessageTemplates:HostGroupMessage"];
             var cardNo = context.WorkflowInstance.Variables.Get("CardNumber").ToString();
 
-            var AccessPoint = await _unitOfWork.Repository<Domain.Entities.AccessPoint.AccessPoint>().Entities
+            var accessPoint = await _unitOfWork.Repository<Domain.Entities.AccessPoint.AccessPoint>().Entities
                 .Where(x => x.Code == AccessLog.AccessPointCode)
                 .Include(i => i.GroupAccess)
                 .Include(i => i.CardTierAccess)
@@ -61,7 +61,7 @@ namespace Workflows.Activities.Communication
             var allUsers = await _userService.GetAllAsync();
 
 
-            var hostIds = AccessPoint.GroupAccess.Select(x => x.HostGroupId).ToList();
+            var hostIds = accessPoint.GroupAccess.Select(x => x.HostGroupId).ToList();
 
 
             var boomGroups = await _unitOfWork.Repository<Domain.Entities.HostGroup.HostGroup>().Entities
@@ -70,20 +70,19 @@ namespace Workflows.Activities.Communication
                 .Include(i => i.Customers)
                 .ToListAsync();
 
-            var source = currentMacro;
-            var @template = Handlebars.Compile(source);
+            var template = Handlebars.Compile(currentMacro);
             var data = new
             {
                 FirstName = Account.Player.FirstName,
                 LastName = Account.Player.LastName,
                 AccountNumber = Account.Player.AcctNo,
-                BoomName = AccessPoint.Name
+                BoomName = accessPoint.Name
             };
 
-            var ContentResult = template(data);
+            var content = template(data);
 
 
-            if (AccessPoint.NotifyHosts)
+            if (accessPoint.NotifyHosts)
             {
                 foreach (var item in boomGroups)
                 {
@@ -99,30 +98,30 @@ namespace Workflows.Activities.Communication
                             {
                                 RecipientName = String.Format("{0} {1}", user.FirstName, user.LastName),
                                 RecipientNumber = user.PhoneNumber,
-                                Content = ContentResult
+                                Content = content
                             }));
                         }
                     }
 
                 }
 
-                var tmp = new VIP_Request_Template(_configuration);
+                var vipRequest = new VIP_Request_Template(_configuration);
 
-                tmp.EmailAddress = Account.Player.EmailAddress;
-                tmp.BoomId = AccessPoint.Id;
-                tmp.BoomName = AccessPoint.Name;
-                tmp.EntryDT = DateTime.Now;
-                tmp.Title = Account.Player.Title;
-                tmp.FirstName = Account.Player.FirstName;
-                tmp.Surname = Account.Player.LastName;
-                tmp.ClubLevel = Account.Player.CardTier;
-                tmp.AccountNumber = Account.Player.AcctNo;
-                tmp.CardNo = cardNo;
+                vipRequest.EmailAddress = Account.Player.EmailAddress;
+                vipRequest.BoomId = accessPoint.Id;
+                vipRequest.BoomName = accessPoint.Name;
+                vipRequest.EntryDT = DateTime.Now;
+                vipRequest.Title = Account.Player.Title;
+                vipRequest.FirstName = Account.Player.FirstName;
+                vipRequest.Surname = Account.Player.LastName;
+                vipRequest.ClubLevel = Account.Player.CardTier;
+                vipRequest.AccountNumber = Account.Player.AcctNo;
+                vipRequest.CardNo = cardNo;
 
                 BackgroundJob.Enqueue(() => _smsHelper.SendVIPMessage(new
                 {
                     name = "boom_event",
-                    data = tmp
+                    data = vipRequest
                 }));
             }
 

@@ -51,7 +51,7 @@ namespace Infrastructure.Shared.Services.SMS
 
                 using (var client = new HttpClient())
                 {
-                    foreach (var recipent in recipients)
+                    foreach (var recipient in recipients)
                     {
                         // Headers are cleared and the ApiKey header is removed before it is added
                         // again. Add throws if the header already exists, so this keeps the
@@ -61,7 +61,7 @@ namespace Infrastructure.Shared.Services.SMS
                         client.DefaultRequestHeaders.Add("ApiKey", api_key.ToString());
                         client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-                        var json = JsonConvert.SerializeObject(recipent);
+                        var json = JsonConvert.SerializeObject(recipient);
 
                         HttpResponseMessage response = await client.PostAsync(address, new StringContent(json, Encoding.UTF8, "application/json"));
 
